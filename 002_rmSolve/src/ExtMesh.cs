@@ -73,7 +73,7 @@ namespace rmSolve
             if(warp.IsValid)
                 mesh.UserDictionary.Set("ixWarp_", warp.Normal);
             if (weft.IsValid)
-                mesh.UserDictionary.Set("ixWarp_", weft.Normal);
+                mesh.UserDictionary.Set("ixWeft_", weft.Normal);
 
             // All three flags are the same value. With false the mesh is left as is. With true the
             // vertex normals, face normals and face orientation are reversed together, so they

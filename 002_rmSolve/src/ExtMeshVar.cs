@@ -124,7 +124,7 @@ namespace rmSolve
                 }
             if (Pweft.IsValid)
                 {
-                MSH.UserDictionary.Set("ixWarp_", Pweft.Normal);
+                MSH.UserDictionary.Set("ixWeft_", Pweft.Normal);
                 }
 
             // The same flag is passed for vertex normals, face normals and face orientation. When
