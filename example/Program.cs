@@ -156,7 +156,11 @@ static class Program
         string error;
         Console.WriteLine("Rhino loads rm50ui: " + global::Rhino.PlugIns.PlugIn.LoadPlugIn(typeof(rm50_ui.rm50uiPlugIn).Assembly, out error) + " " + error);
         RhinoDoc doc = RhinoDoc.ActiveDoc;
-        Console.WriteLine("mesh  " + doc.Objects.Add(args.Length > 0 ? ReadObj(args[0]) : Grid(2, 2)));
+        Mesh mesh = Grid(2, 2);
+        // Two opposite corners raised: fixing the four corners gives rmTooltest a saddle.
+        mesh.Vertices[2] = new Point3f(2, 0, 1);
+        mesh.Vertices[6] = new Point3f(0, 2, 1);
+        Console.WriteLine("mesh  " + doc.Objects.Add(args.Length > 0 ? ReadObj(args[0]) : mesh));
         Console.WriteLine("curve " + doc.Objects.AddCurve(new LineCurve(new Point3d(0, 3, 0), new Point3d(2, 3, 0))));
         Console.WriteLine("point " + doc.Objects.AddPoint(new Point3d(1, 1, 2)));
         Console.WriteLine("Type commands (rmProperties, rmTooltest, SelID <id>, SelNone); end with an empty input (Ctrl-D).");
