@@ -182,6 +182,30 @@ public class FormFindingTests
     }
 
     [Fact]
+    public void StepsThatDeriveForceDensitiesAgainBringEachFaceToItsOwnStress()
+    {
+        foreach (int back in new[] { 1, 60 })
+        {
+            rmToolClass tool = new rmToolClass();
+            tool.Begin();
+            Guid id = Guid.NewGuid();
+            tool.beginObject(id);
+            tool.makeNodes(Enumerable.Range(0, 9).Select(i => P(i % 3, i / 3, 0, i == 4 ? 4 : 7)).ToArray());
+            tool.makeFaces(new[] { new[] { 0, 1, 4, 3 }, new[] { 1, 2, 5, 4 }, new[] { 3, 4, 7, 6 }, new[] { 4, 5, 8, 7 } }
+                .Select((f, i) => new faceData { index = f, Qwarp = i == 0 ? 8 : 5, Qweft = 1 }).ToArray());
+            tool.endObject();
+            tool.setFFSteps(60, back, 1e-12, false);
+            Assert.Equal(0, tool.formFind());
+            faceData[] faces = Enumerable.Range(0, 4).Select(i => new faceData()).ToArray();
+            tool.getFaces(id, faces);
+            if (back == 1)
+                Assert.True(Math.Abs(faces[0].cauchy_x - 8) > 0.1);
+            else
+                Assert.All(faces, f => Assert.Equal(new[] { f.Qwarp, 1 }, new[] { f.cauchy_x, f.cauchy_y }.Select(x => Math.Round(x, 4))));
+        }
+    }
+
+    [Fact]
     public void FdmFlagTakesQwarpAsForceDensityInsteadOfForce()
     {
         foreach (uint flags in new uint[] { 0, 1 })
