@@ -340,31 +340,32 @@ namespace Rhino.Input.Custom
         public ObjectType GeometryFilter { get; set; }
         public void SetCommandPrompt(string prompt) { this.prompt = prompt; }
 
+        static ObjRef Pick(string token)
+        {
+            string[] parts = token.Split(':');
+            Guid id;
+            int index;
+            RhinoObject obj = parts.Length == 2 && Guid.TryParse(parts[0], out id) ? RhinoDoc.ActiveDoc.Objects.Find(id) : null;
+            Mesh mesh = obj == null ? null : obj.Geometry as Mesh;
+            if (mesh == null || !int.TryParse(parts[1], out index) || index < 0 || index >= mesh.TopologyVertices.Count)
+                return null;
+            return new ObjRef(obj, new ComponentIndex(ComponentIndexType.MeshTopologyVertex, index));
+        }
+
         public GetResult GetMultiple(int minimumNumber, int maximumNumber)
         {
             string answer;
             while ((answer = RhinoGet.Ask(prompt + " (id:index ...)")) != null)
             {
-                picked.Clear();
-                foreach (string token in answer.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                ObjRef[] refs = answer.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Pick).ToArray();
+                if (refs.All(r => r != null) && refs.Length >= minimumNumber && (maximumNumber <= 0 || refs.Length <= maximumNumber))
                 {
-                    string[] parts = token.Split(':');
-                    Guid id;
-                    int index;
-                    RhinoObject obj = parts.Length == 2 && Guid.TryParse(parts[0], out id) ? RhinoDoc.ActiveDoc.Objects.Find(id) : null;
-                    if (obj is null || !(obj.Geometry is Mesh) || !int.TryParse(parts[1], out index) || index < 0 || index >= ((Mesh)obj.Geometry).TopologyVertices.Count)
-                        break;
-                    picked.Add(new ObjRef(obj, new ComponentIndex(ComponentIndexType.MeshTopologyVertex, index)));
-                }
-                if (picked.Count >= minimumNumber && picked.Count == answer.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length
-                    && (maximumNumber <= 0 || picked.Count <= maximumNumber))
-                {
+                    picked.AddRange(refs);
                     result = Result.Success;
                     return GetResult.Object;
                 }
                 Console.WriteLine("Type mesh vertices as id:index.");
             }
-            picked.Clear();
             return GetResult.Cancel;
         }
 
