@@ -183,6 +183,7 @@ namespace rmToolCommon
         static double Dot(double[] a, double[] b) { return a[0] * b[0] + a[1] * b[1] + a[2] * b[2]; }
         static double[] Cross(double[] a, double[] b) { return new[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] }; }
         static double[] Scale(double[] a, double s) { return new[] { a[0] * s, a[1] * s, a[2] * s }; }
+        static double Distance(double[] a, double[] b) { double[] d = Sub(a, b); return Math.Sqrt(Dot(d, d)); }
         static double[] Unit(double[] a) { double l = Math.Sqrt(Dot(a, a)); return l > 1e-12 ? Scale(a, 1 / l) : null; }
 
         static double[] Project(double[] d, double[] n) { return d == null ? null : Unit(Sub(d, Scale(n, Dot(d, n)))); }
@@ -231,7 +232,7 @@ namespace rmToolCommon
                 }
                 foreach (Cable c in o.cables)
                 {
-                    double L = Math.Sqrt(Dot(Sub(pos[c.b], pos[c.a]), Sub(pos[c.b], pos[c.a])));
+                    double L = Distance(pos[c.b], pos[c.a]);
                     double force = c.data.Qwarp;
                     if ((c.data.type == 2 || c.data.type == 3) && c.L0 > 0)
                         force += c.data.E * (L - c.L0) / c.L0;
@@ -269,7 +270,7 @@ namespace rmToolCommon
             if (free > mk_askLicenseInfo(ref customer, ref soft, ref info)) return 300;
 
             foreach (Cable c in objects.Values.SelectMany(o => o.cables))
-                c.L0 = Math.Sqrt(Dot(Sub(pos[c.b], pos[c.a]), Sub(pos[c.b], pos[c.a])));
+                c.L0 = Distance(pos[c.b], pos[c.a]);
             for (int step = 0; step < ffsteps; step++)
             {
                 if (step == 0 || step < ffback) DeriveForceDensities();
@@ -291,9 +292,10 @@ namespace rmToolCommon
                     foreach (Cable c in o.cables) edges.Add(Tuple.Create(c.a, c.b, c.q));
                 }
                 double[][] next = pos.Select(p => (double[])p.Clone()).ToArray();
-                for (int c = 0; c < 3; c++) SolveCoordinate(c, edges.Where(e => e.Item1 != e.Item2).ToList(), load, next);
+                edges.RemoveAll(e => e.Item1 == e.Item2);
+                for (int c = 0; c < 3; c++) SolveCoordinate(c, edges, load, next);
                 double moved = 0;
-                for (int g = 0; g < pos.Count; g++) moved = Math.Max(moved, Math.Sqrt(Dot(Sub(next[g], pos[g]), Sub(next[g], pos[g]))));
+                for (int g = 0; g < pos.Count; g++) moved = Math.Max(moved, Distance(next[g], pos[g]));
                 pos = next.ToList();
                 if (moved <= tolerance) break;
             }
@@ -418,7 +420,7 @@ namespace rmToolCommon
                 cables[i].type = c.data.type;
                 cables[i].E = c.data.E;
                 cables[i].mflags = c.data.mflags;
-                cables[i].Qwarp = c.q * Math.Sqrt(Dot(Sub(pos[c.b], pos[c.a]), Sub(pos[c.b], pos[c.a])));
+                cables[i].Qwarp = c.q * Distance(pos[c.b], pos[c.a]);
             }
             return 0;
         }
