@@ -189,11 +189,12 @@ namespace rmToolCommon
         static double[] Project(double[] d, double[] n) { return d == null ? null : Unit(Sub(d, Scale(n, Dot(d, n)))); }
 
         /// <summary>
-        /// A triangle's edges AB, BC, CA, area, and in-plane warp u (the object's warp; else the weft's
-        /// perpendicular; else the face's edge ab) and weft v.
+        /// Triangle k of a face: its edges AB, BC, CA, area, and in-plane warp u (the object's warp; else
+        /// the weft's perpendicular; else the face's edge AB) and weft v.
         /// </summary>
-        void Frame(Obj o, int[] t, double[] ab, out double[][] e, out double area, out double[] u, out double[] v)
+        void Frame(Obj o, Face f, int k, out double[][] e, out double area, out double[] u, out double[] v)
         {
+            int[] t = f.tris[k];
             e = new[] { Sub(pos[t[1]], pos[t[0]]), Sub(pos[t[2]], pos[t[1]]), Sub(pos[t[0]], pos[t[2]]) };
             double[] nv = Cross(e[0], Scale(e[2], -1));
             area = Math.Sqrt(Dot(nv, nv)) / 2;
@@ -201,7 +202,7 @@ namespace rmToolCommon
             u = Project(o.warp, n);
             double[] w = Project(o.weft, n);
             if (u == null && w != null) u = Cross(w, n);
-            if (u == null) u = Project(ab, n) ?? new double[3];
+            if (u == null) u = Project(Sub(pos[f.tris[0][1]], pos[f.tris[0][0]]), n) ?? new double[3];
             v = Cross(n, u);
         }
 
@@ -217,7 +218,7 @@ namespace rmToolCommon
                         double[][] e;
                         double area;
                         double[] u, v;
-                        Frame(o, f.tris[k], Sub(pos[f.tris[0][1]], pos[f.tris[0][0]]), out e, out area, out u, out v);
+                        Frame(o, f, k, out e, out area, out u, out v);
                         // Columns: one edge each; rows: the uu, uv and vv parts of A·S = Σ q e⊗e.
                         double[,] m = new double[3, 3];
                         for (int j = 0; j < 3; j++)
@@ -387,7 +388,7 @@ namespace rmToolCommon
                     double[][] e;
                     double area;
                     double[] tu, tv;
-                    Frame(o, f.tris[k], Sub(pos[f.tris[0][1]], pos[f.tris[0][0]]), out e, out area, out tu, out tv);
+                    Frame(o, f, k, out e, out area, out tu, out tv);
                     if (k == 0) { u = tu; v = tv; ab = e[0]; }
                     total += area;
                     for (int j = 0; j < 3; j++)
