@@ -141,10 +141,12 @@ static class Program
         {
             if (w[0] == "v")
                 m.Vertices.Add(double.Parse(w[1]), double.Parse(w[2]), double.Parse(w[3]));
+            if (w[0] != "f")
+                continue;
             int[] f = w.Skip(1).Select(s => int.Parse(s.Split('/')[0]) - 1).ToArray();
-            if (w[0] == "f" && f.Length == 3)
+            if (f.Length == 3)
                 m.Faces.AddFace(f[0], f[1], f[2]);
-            if (w[0] == "f" && f.Length == 4)
+            if (f.Length == 4)
                 m.Faces.AddFace(f[0], f[1], f[2], f[3]);
         }
         return m;

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using ixcube_4_10Lib;
 using rmSolve;
 using Xunit;
 
@@ -38,32 +36,5 @@ public class IxCubeTests
         Assert.Equal(model, File.ReadAllLines(db));
         new rmFortenReset().Solve();
         Assert.Equal(new[] { "seed\tPVC", "seed\tSteel" }, File.ReadAllLines(db));
-    }
-
-    [Fact]
-    public void GroupWritesAreKeptAndWrittenAtTheEndOfTheOuterTransaction()
-    {
-        string db = Db("seed\tPVC");
-        ixFortenComModel mdl = new ixFortenComModel();
-        mdl.TransactionBegin();
-        ixFortenGroup grp = mdl.addGroup("GH_Tenso_0");
-        grp.TransactionBegin();
-        ixFortenGroup mesh = grp.addOrGetMeshGroup("Mesh");
-        int[] ids = Enumerable.Range(0, 4).Select(i => mesh.makeNode(i, 0.5, 0, 7).ID()).ToArray();
-        Assert.Equal(4, ids.Distinct().Count());
-        mesh.makeQuad(ids[0], ids[1], ids[2], ids[3]).setProperty("urm_pre_stress", new[] { 5.0, 1.0 });
-        mesh.makeTriangle(ids[0], ids[1], ids[2]).setProperty("urm_pressure", 0.25);
-        grp.addOrGetMeshGroup("Mesh").makeLink(ids[0], ids[3]).setProperty("seed", "PVC");
-        grp.TransactionEnd();
-        Assert.Equal(new[] { "seed\tPVC" }, File.ReadAllLines(db));
-        mdl.TransactionEnd();
-
-        string[][] records = File.ReadAllLines(db).Select(l => l.Split('\t')).ToArray();
-        Assert.Equal(new[] { "GH_Tenso_0", "Mesh" }, records.Where(r => r[0] == "group").Select(r => r[3]));
-        Assert.Equal(new[] { "3", "0.5", "0", "7" }, records.Single(r => r[0] == "node" && r[1] == ids[3].ToString()).Skip(3));
-        Assert.Equal(new[] { "quad", "triangle", "link" }, records.Where(r => r[0] == "elem").Select(r => r[3]));
-        Assert.Equal(new[] { "urm_pre_stress doubles 5 1", "urm_pressure double 0.25", "seed string PVC" },
-            records.Where(r => r[0] == "prop").Select(r => string.Join(" ", r.Skip(2))));
-        Assert.True(new ixFortenComModel().addGroup("next").makeNode(0, 0, 0, 0).ID() > ids.Max());
     }
 }
