@@ -86,6 +86,21 @@ public class RhinoTests
         Assert.All(new[] { 1, 3, 4, 5, 7 }, i => Assert.InRange(relaxed.Vertices[i].Z, 0.01f, 0.99f));
         Assert.Equal(0, m.Vertices[4].Z);
         Assert.Equal(0, Doc.Objects.Find(id).Attributes.LayerIndex);
+
+        // Picks are mesh vertex indices, also where each face has vertices of its own.
+        Mesh split = new Mesh();
+        foreach (MeshFace f in m.Faces)
+        {
+            foreach (int v in new[] { f.A, f.B, f.C, f.D })
+                split.Vertices.Add(m.Vertices[v]);
+            int n = split.Vertices.Count;
+            split.Faces.AddFace(n - 4, n - 3, n - 2, n - 1);
+        }
+        id = Doc.Objects.Add(split);
+        Assert.True(RunTooltest(id.ToString(), "0,0,0", "1,0,0", id + ":0 " + id + ":5 " + id + ":11 " + id + ":14"));
+        relaxed = (Mesh)Doc.Objects.Last().Geometry;
+        Assert.Equal(new[] { 0, 1, 1, 0f }, new[] { 0, 5, 11, 14 }.Select(i => relaxed.Vertices[i].Z));
+        Assert.InRange(relaxed.Vertices[2].Z, 0.01f, 0.99f);
     }
 
     [Fact]

@@ -190,10 +190,10 @@ namespace rm50_ui
             foreach (Rhino.DocObjects.RhinoObject rObj in e.RhinoObjects)
             {
                 // IsSelected(true) also checks sub-objects: 1 and 2 mean the whole object is
-                // selected, and 3 means only some of its components are. Any value below 3 is
-                // counted here by object type.
+                // selected, and 3 means only some of its components are. 1 and 2 are counted here
+                // by object type; 0, an object just deselected, is not.
                 int it = rObj.IsSelected(true);
-                if (it < 3)
+                if (it > 0 && it < 3)
                 {
                     if (rObj.ObjectType == Rhino.DocObjects.ObjectType.Point || rObj.ObjectType == Rhino.DocObjects.ObjectType.MeshVertex)
                         rm[0].nbRecords++;

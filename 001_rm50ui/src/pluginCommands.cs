@@ -119,9 +119,9 @@ namespace rm50_ui
                 if (index < 0)
                     continue;
 
-                // The component index is read as a topology vertex index, so coincident mesh
-                // vertices give one point.
-                Rhino.Geometry.Point3f point = mv[index];
+                // A picked mesh vertex index is turned into its topology vertex index, so coincident
+                // mesh vertices give one point.
+                Rhino.Geometry.Point3f point = mv[ci.ComponentIndexType == Rhino.Geometry.ComponentIndexType.MeshVertex ? mv.TopologyVertexIndex(index) : index];
 
                 fpoint f = new fpoint();
                 // Picked nodes get restraint 7, while the ordinary mesh and boundary nodes below
@@ -284,6 +284,7 @@ namespace rm50_ui
 
                 // The added copy is moved to layer index 3.
                 rObj.Attributes.LayerIndex = 3; // RMcopy layer
+                rObj.CommitChanges();
 
             }
 

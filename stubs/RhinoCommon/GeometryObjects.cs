@@ -258,5 +258,6 @@ namespace Rhino.Geometry.Collections
                 vertexToTopology[i] = t;
             }
         }
+        public int TopologyVertexIndex(int vertexIndex) { return vertexToTopology[vertexIndex]; }
     }
 }

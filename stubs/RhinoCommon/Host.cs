@@ -73,6 +73,7 @@ namespace Rhino.DocObjects
     {
         readonly RhinoDoc doc;
         bool selected;
+        ObjectAttributes attributes = new ObjectAttributes(), edited;
         readonly List<ComponentIndex> subObjects = new List<ComponentIndex>();
 
         internal RhinoObject(RhinoDoc doc, GeometryBase geometry)
@@ -80,12 +81,18 @@ namespace Rhino.DocObjects
             this.doc = doc;
             Geometry = geometry;
             Id = Guid.NewGuid();
-            Attributes = new ObjectAttributes();
         }
 
         public Guid Id { get; private set; }
         public GeometryBase Geometry { get; private set; }
-        public ObjectAttributes Attributes { get; set; }
+        /// <summary>Each read hands out a copy of the object's attributes; CommitChanges keeps the last copy handed out.</summary>
+        public ObjectAttributes Attributes { get { return edited = new ObjectAttributes { LayerIndex = attributes.LayerIndex }; } }
+        public bool CommitChanges()
+        {
+            if (edited != null) attributes = edited;
+            edited = null;
+            return true;
+        }
         public ObjectType ObjectType
         {
             get { return Geometry is Mesh ? ObjectType.Mesh : Geometry is Curve ? ObjectType.Curve : Geometry is Point ? ObjectType.Point : ObjectType.None; }
@@ -347,9 +354,9 @@ namespace Rhino.Input.Custom
             int index;
             RhinoObject obj = parts.Length == 2 && Guid.TryParse(parts[0], out id) ? RhinoDoc.ActiveDoc.Objects.Find(id) : null;
             Mesh mesh = obj == null ? null : obj.Geometry as Mesh;
-            if (mesh == null || !int.TryParse(parts[1], out index) || index < 0 || index >= mesh.TopologyVertices.Count)
+            if (mesh == null || !int.TryParse(parts[1], out index) || index < 0 || index >= mesh.Vertices.Count)
                 return null;
-            return new ObjRef(obj, new ComponentIndex(ComponentIndexType.MeshTopologyVertex, index));
+            return new ObjRef(obj, new ComponentIndex(ComponentIndexType.MeshVertex, index));
         }
 
         public GetResult GetMultiple(int minimumNumber, int maximumNumber)
