@@ -110,7 +110,7 @@ namespace rmSolve
             }
             myToolClass.setEpsilon(weld);
 
-            for(int i=0;i<meshes.Count;i++)
+            for(int i=0;i<meshes.Count && res==0;i++)
             {
                 // A guid is created for every mesh, including null or empty ones. This keeps
                 // guids[i] aligned with meshes[i] when results are read back after form finding.
@@ -222,7 +222,10 @@ namespace rmSolve
                         faces[j].pressure=p;
                     }
 
-                    res=myToolClass.makeFaces(faces);
+                    if(res==0)
+                    {
+                        res=myToolClass.makeFaces(faces);
+                    }
 
                     myToolClass.endObject();
                 }
@@ -230,8 +233,7 @@ namespace rmSolve
 
             if(res!=0)
             {
-                
-                
+                myToolClass.End();
                 return;
             }
 
@@ -400,11 +402,15 @@ namespace rmSolve
                 myToolClass.beginObject(guid2);
                 if(myToolClass.makeNodes(curveNodes)!=0)
                 {
+                    myToolClass.endObject();
+                    myToolClass.End();
                     return;
                 }
 
                 if(myToolClass.makeCables(cells)!=0)
                 {
+                    myToolClass.endObject();
+                    myToolClass.End();
                     return; 
                 }
                 myToolClass.endObject();
@@ -435,6 +441,8 @@ namespace rmSolve
                 myToolClass.beginObject(guid3);
                 if(myToolClass.makeNodes(fixedPoints)!=0)
                 {
+                    myToolClass.endObject();
+                    myToolClass.End();
                     return;
                 }
                 myToolClass.endObject();
