@@ -192,8 +192,8 @@ namespace rm50_ui
                 // IsSelected(true) also checks sub-objects: 1 and 2 mean the whole object is
                 // selected, and 3 means only some of its components are. 1 and 2 are counted here
                 // by object type; 0, an object just deselected, is not.
-                int it = rObj.IsSelected(true);
-                if (it > 0 && it < 3)
+                int selState = rObj.IsSelected(true);
+                if (selState > 0 && selState < 3)
                 {
                     if (rObj.ObjectType == Rhino.DocObjects.ObjectType.Point || rObj.ObjectType == Rhino.DocObjects.ObjectType.MeshVertex)
                         rm[0].nbRecords++;
@@ -203,7 +203,7 @@ namespace rm50_ui
                         rm[2].nbRecords++;
 
                 }
-                else if (it == 3)
+                else if (selState == 3)
                 {
                     // With sub-object selection, each selected component is counted on its own.
                     // Three picked faces of one mesh add 3 to the mesh slot, not 1.

@@ -84,8 +84,6 @@ namespace rm50_ui
 
             System.Collections.ArrayList fPoints = new System.Collections.ArrayList();
 
-            Rhino.Geometry.BoundingBox metricsBox = m.GetBoundingBox(false);
-
             // select nodes inside a mesh
 
             Rhino.Input.Custom.GetObject go = new Rhino.Input.Custom.GetObject();
@@ -103,16 +101,16 @@ namespace rm50_ui
             int i;
             for (i = 0; i < objrefNodes.Length; i++)
             {
-                Mesh nodeSet = objrefNodes[i].Mesh();
+                Mesh nodeMesh = objrefNodes[i].Mesh();
 
-                if (nodeSet == null)
+                if (nodeMesh == null)
                     continue;
                 // Vertices picked on any other mesh are skipped, so only nodes of the selected
                 // mesh become fixed nodes.
                 if (objrefNodes[i].ObjectId != objref.ObjectId)
                     continue;
 
-                Rhino.Geometry.Collections.MeshTopologyVertexList mv = nodeSet.TopologyVertices;
+                Rhino.Geometry.Collections.MeshTopologyVertexList mv = nodeMesh.TopologyVertices;
 
                 Rhino.Geometry.ComponentIndex ci = objrefNodes[i].GeometryComponentIndex;
                 int index = ci.Index;
@@ -141,16 +139,16 @@ namespace rm50_ui
 
             mytool.setFFSteps(1, 1, 0.001, false); //ffsteps, ffback, tolerance=0.001, oneStep
 
-            fpoint[] rampNodes;
+            fpoint[] fixedNodes;
             // With no picked nodes, makeGlobNodes is not called at all.
             if (fPoints.Count > 0)
             {
-                rampNodes = new fpoint[fPoints.Count];
+                fixedNodes = new fpoint[fPoints.Count];
                 for (int k=0; k<fPoints.Count; k++)
                 {
-                    rampNodes[k] = (fpoint)fPoints[k];
+                    fixedNodes[k] = (fpoint)fPoints[k];
                 }
-                res = mytool.makeGlobNodes(rampNodes);
+                res = mytool.makeGlobNodes(fixedNodes);
 
 
             }

@@ -160,8 +160,6 @@ namespace Rhino.Geometry
             }
         }
 
-        public BoundingBox GetBoundingBox(bool accurate) { return new BoundingBox(Vertices.Select(v => (Point3d)v)); }
-
         public void CopyFrom(Mesh other)
         {
             Vertices = new MeshVertexList();
