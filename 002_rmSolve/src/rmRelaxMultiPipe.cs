@@ -238,8 +238,8 @@ namespace rmSolve
             }
 
 
-            int count1=0;
-            int count2=0;
+            int nodeCount=0;
+            int cableCount=0;
             ArrayList crvList=new ArrayList();
 
             for(int j=0;j<curves.Count;j++)
@@ -249,38 +249,37 @@ namespace rmSolve
                 {
                     if(curves[j].GetType()==typeof(LineCurve))
                     {
-                        LineCurve lnr=(LineCurve)curves[j];
-                        crvList.Add(lnr);
+                        crvList.Add(curves[j]);
                         // A straight line always contributes two nodes and one cable element, so
                         // both counters must advance here to match the second pass.
-                        count1+=2;
-                        count2+=1;
+                        nodeCount+=2;
+                        cableCount+=1;
                     }
                     else if(curves[j].GetType()==typeof(PolylineCurve))
                     {
-                        PolylineCurve pln=(PolylineCurve)curves[j];
-                        crvList.Add(pln);
+                        PolylineCurve polyline=(PolylineCurve)curves[j];
+                        crvList.Add(polyline);
                         // A polyline with n points gives n nodes and n-1 segments. For example, 5
                         // points add 5 nodes and 4 cables.
-                        count2+=pln.PointCount-1;
-                        count1+=pln.PointCount;
+                        cableCount+=polyline.PointCount-1;
+                        nodeCount+=polyline.PointCount;
                     }
                 }
             }
-            Guid guid2=Guid.NewGuid();
+            Guid curveGuid=Guid.NewGuid();
             // When no curves are supplied, these one-element arrays are never filled or sent,
-            // because both the build and the export are guarded by crvCnt and count1.
+            // because both the build and the export are guarded by crvCnt and nodeCount.
             rmToolCommon.fpoint[] curveNodes=new rmToolCommon.fpoint[1];
             rmToolCommon.cableData[] cells=new rmToolCommon.cableData[1];
-            List<string> seedlist2=new List<string>();
+            List<string> cableSeeds=new List<string>();
             int crvCnt=crvList.Count;
             if(crvCnt>0)
             {
                 // These arrays are sized exactly from the first-pass counts. The fill loop below
                 // must accept the same curve types in the same order, or inode and icable will run
                 // past the ends.
-                curveNodes=new fpoint[count1];
-                cells=new cableData[count2];
+                curveNodes=new fpoint[nodeCount];
+                cells=new cableData[cableCount];
 
                 int inode=0;
                 int icable=0;
@@ -297,7 +296,7 @@ namespace rmSolve
                     item.UserDictionary.TryGetString("ixSeed_",out cable_seed);
 
 
-                    int C=0;
+                    int femType=0;
                     int stype=0; 
 
                     if(item.UserDictionary.TryGetInteger("ixt_",out stype))
@@ -308,16 +307,16 @@ namespace rmSolve
                         switch(stype)
                         {
                             case 0:
-                                C=0;
+                                femType=0;
                                 break;
                             case 1:
-                                C=3;
+                                femType=3;
                                 break;
                             case 2:
-                                C=2;
+                                femType=2;
                                 break;
                             default:
-                                C=0;
+                                femType=0;
                                 break;
                         }
                     }
@@ -339,7 +338,7 @@ namespace rmSolve
                         LineCurve lnr=(LineCurve)crvList[i];
 
                         cells[icable]=new cableData();
-                        cells[icable].type=C;
+                        cells[icable].type=femType;
                         cells[icable].Qwarp=Q;
                         cells[icable].mflags=ffFlag;
                         cells[icable].E=E;
@@ -359,29 +358,29 @@ namespace rmSolve
 
                         inode+=2;
                         icable+=1;
-                        // One seed entry is added per cable element, so seedlist2[i] stays paired
+                        // One seed entry is added per cable element, so cableSeeds[i] stays paired
                         // with cells[i] at export.
-                        seedlist2.Add(cable_seed);
+                        cableSeeds.Add(cable_seed);
                     }
                     else if(crvList[i].GetType()==typeof(PolylineCurve))
                     {
 
-                        PolylineCurve pln=(PolylineCurve)crvList[i];
-                        int ptCount=pln.PointCount;
+                        PolylineCurve polyline=(PolylineCurve)crvList[i];
+                        int ptCount=polyline.PointCount;
                         for(int j=0;j<ptCount;j++)
                         {
                             curveNodes[inode]=new rmToolCommon.fpoint();
 
-                            curveNodes[inode].x=pln.Point(j).X;
-                            curveNodes[inode].y=pln.Point(j).Y;
-                            curveNodes[inode].z=pln.Point(j).Z;
+                            curveNodes[inode].x=polyline.Point(j).X;
+                            curveNodes[inode].y=polyline.Point(j).Y;
+                            curveNodes[inode].z=polyline.Point(j).Z;
 
                             // The last point of a polyline only closes the previous segment, so no
                             // cable starts from it.
                             if(j<ptCount-1)
                             {
                                 cells[icable]=new cableData();
-                                cells[icable].type=C;
+                                cells[icable].type=femType;
                                 cells[icable].Qwarp=Q;
                                 cells[icable].mflags=ffFlag;
                                 cells[icable].E=E;
@@ -391,7 +390,7 @@ namespace rmSolve
 
                                 icable+=1;
                                 // Every polyline segment gets the seed of its parent curve.
-                                seedlist2.Add(cable_seed);
+                                cableSeeds.Add(cable_seed);
                             }
                             inode+=1;
                         }
@@ -399,7 +398,7 @@ namespace rmSolve
                 } 
             
 
-                myToolClass.beginObject(guid2);
+                myToolClass.beginObject(curveGuid);
                 if(myToolClass.makeNodes(curveNodes)!=0)
                 {
                     myToolClass.endObject();
@@ -418,7 +417,7 @@ namespace rmSolve
 
             rmToolCommon.fpoint[] fixedPoints=new rmToolCommon.fpoint[1];
             int fp_Count=points.Count;
-            Guid guid3=Guid.NewGuid();
+            Guid pointGuid=Guid.NewGuid();
             if(fp_Count>0)
             {
                 fixedPoints=new fpoint[fp_Count];
@@ -438,7 +437,7 @@ namespace rmSolve
                     }
                 }
 
-                myToolClass.beginObject(guid3);
+                myToolClass.beginObject(pointGuid);
                 if(myToolClass.makeNodes(fixedPoints)!=0)
                 {
                     myToolClass.endObject();
@@ -462,8 +461,8 @@ namespace rmSolve
                 if(fp_Count>0)
                 {
                     // The fixed points are read back after form finding using the same array they
-                    // were sent in, so the length matches what was registered under guid3.
-                    myToolClass.GetNodes(guid3,fixedPoints);
+                    // were sent in, so the length matches what was registered under pointGuid.
+                    myToolClass.GetNodes(pointGuid,fixedPoints);
                     try
                     {
                         ixcube_4_10Lib.ixFortenGroup agrp=mdl.addGroup("GH_FixP");
@@ -516,13 +515,13 @@ namespace rmSolve
 
                             bgrp.TransactionBegin();
 
-                            List<int> lst=new List<int>();
-                            // lst maps each local vertex index to the ID the model assigned. Faces
+                            List<int> nodeIds=new List<int>();
+                            // nodeIds maps each local vertex index to the ID the model assigned. Faces
                             // must refer to these IDs, not to the mesh indices.
                             for(int j=0;j<mNodes.Length;j++)
                             {
                                 ixcube_4_10Lib.ixFortenNode anode=bgrp.makeNode(mNodes[j].x,mNodes[j].y,mNodes[j].z,0);
-                                lst.Add(anode.ID());
+                                nodeIds.Add(anode.ID());
                             }
 
                             for(int j=0;j<meshes[i].Faces.Count;j++)
@@ -532,11 +531,11 @@ namespace rmSolve
                                 // Quads use all four corners. Triangles use A, B and C only.
                                 if(meshes[i].Faces[j].IsQuad)
                                 {
-                                    anelm=bgrp.makeQuad(lst[meshes[i].Faces[j].A],lst[meshes[i].Faces[j].B],lst[meshes[i].Faces[j].C],lst[meshes[i].Faces[j].D]);
+                                    anelm=bgrp.makeQuad(nodeIds[meshes[i].Faces[j].A],nodeIds[meshes[i].Faces[j].B],nodeIds[meshes[i].Faces[j].C],nodeIds[meshes[i].Faces[j].D]);
                                 }
                                 else
                                 {
-                                    anelm=bgrp.makeTriangle(lst[meshes[i].Faces[j].A],lst[meshes[i].Faces[j].B],lst[meshes[i].Faces[j].C]);
+                                    anelm=bgrp.makeTriangle(nodeIds[meshes[i].Faces[j].A],nodeIds[meshes[i].Faces[j].B],nodeIds[meshes[i].Faces[j].C]);
                                 }
 
                                 if(anelm!=null)
@@ -579,51 +578,51 @@ namespace rmSolve
                     }
                 }
 
-                if(count1>0)
+                if(nodeCount>0)
                 {
                     ixcube_4_10Lib.ixFortenGroup lgrp=mdl.addGroup("GH_Curves");
                     lgrp.TransactionBegin();
                     // Curve results are read back into the same arrays built before solving, so
-                    // lst2 indices line up with cells[i].index.
-                    myToolClass.GetNodes(guid2,curveNodes);
-                    myToolClass.getCables(guid2,cells);
+                    // curveNodeIds indices line up with cells[i].index.
+                    myToolClass.GetNodes(curveGuid,curveNodes);
+                    myToolClass.getCables(curveGuid,cells);
 
-                    List<int> lst2=new List<int>();
+                    List<int> curveNodeIds=new List<int>();
 
-                    // lst2 maps each curveNodes index to its model node ID. Link ends are looked
+                    // curveNodeIds maps each curveNodes index to its model node ID. Link ends are looked
                     // up through it.
                     for(int i=0;i<curveNodes.Length;i++)
                     {
                         ixcube_4_10Lib.ixFortenNode anode=lgrp.makeNode(curveNodes[i].x,curveNodes[i].y,curveNodes[i].z,0);
-                        lst2.Add(anode.ID());
+                        curveNodeIds.Add(anode.ID());
                     }
 
                     // The order of this list is fixed, because cable types index straight into it.
                     // 0 is cable, 2 is beam and 3 is truss.
-                    List<string> sorte=new List<string>();
-                    sorte.Add("cable");
-                    sorte.Add("membrane");
-                    sorte.Add("beam");
-                    sorte.Add("truss");
-                    sorte.Add("mast");
-                    sorte.Add("connection");
-                    sorte.Add("gap");
+                    List<string> femTypes=new List<string>();
+                    femTypes.Add("cable");
+                    femTypes.Add("membrane");
+                    femTypes.Add("beam");
+                    femTypes.Add("truss");
+                    femTypes.Add("mast");
+                    femTypes.Add("connection");
+                    femTypes.Add("gap");
 
                     for(int i=0;i<cells.Length;i++)
                     {
-                        ixcube_4_10Lib.ixFortenElement link=lgrp.makeLink(lst2[cells[i].index[0]],lst2[cells[i].index[1]]);
+                        ixcube_4_10Lib.ixFortenElement link=lgrp.makeLink(curveNodeIds[cells[i].index[0]],curveNodeIds[cells[i].index[1]]);
 
                         link.setProperty("pretension",cells[i].Qwarp);
                         // Types outside 0..6 produce a link with only pretension set.
-                        if(cells[i].type>=0 && cells[i].type<=6)
+                        if(cells[i].type>=0 && cells[i].type<femTypes.Count)
                         {
-                            link.setProperty("fem_type",sorte[cells[i].type]);
+                            link.setProperty("fem_type",femTypes[cells[i].type]);
                         }
                         // The bounds check guards the pairing of seeds with cable elements by
                         // position.
-                        if(i<seedlist2.Count && !string.IsNullOrEmpty(seedlist2[i]))
+                        if(i<cableSeeds.Count && !string.IsNullOrEmpty(cableSeeds[i]))
                         {
-                            link.setProperty("seed",seedlist2[i]);
+                            link.setProperty("seed",cableSeeds[i]);
                         }
 
                     }
