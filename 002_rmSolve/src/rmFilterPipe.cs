@@ -118,13 +118,11 @@ namespace rmSolve
             if (tcrv.GetType()==typeof(PolylineCurve))
                 {
                 PolylineCurve lpc = (PolylineCurve)tcrv;
-                int n = lpc.PointCount;
                 // Every vertex must be within R, and the first one outside rejects the whole
                 // polyline. Segments between vertices are not tested.
                 for (int i = 0; i < lpc.PointCount; i++)
                     {
-                    bool flag = crv.ClosestPoint(lpc.Point(i), out t, R); //sphere check
-                    if (!flag) return false;
+                    if (!crv.ClosestPoint(lpc.Point(i), out t, R)) return false; //sphere check
                     }
                 return true;
                 }

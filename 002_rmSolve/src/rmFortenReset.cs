@@ -57,11 +57,11 @@ namespace rmSolve
 
                 // The model is created even when reset is false, so a missing COM registration is
                 // reported in that case too.
-                ixcube_4_10Lib.ixFortenComModel CN = new ixcube_4_10Lib.ixFortenComModel(); //From IxcuBE interop library
+                ixcube_4_10Lib.ixFortenComModel mdl = new ixcube_4_10Lib.ixFortenComModel(); //From ixCube interop library
                 if (reset)
                     {
                     // Both flags are passed as true; this component never passes any other values.
-                    CN.reset(true, true);
+                    mdl.reset(true, true);
                     }
                 }
             catch (Exception e)

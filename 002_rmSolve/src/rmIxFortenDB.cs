@@ -57,12 +57,12 @@ namespace rmSolve
             try
                 {
                 // A new COM model is created on every solve.
-                ixcube_4_10Lib.ixFortenComModel CN = new ixcube_4_10Lib.ixFortenComModel(); //From IxcuBE interop library
-                Array sarray = CN.getSeedList();
+                ixcube_4_10Lib.ixFortenComModel mdl = new ixcube_4_10Lib.ixFortenComModel(); //From ixCube interop library
+                Array seeds = mdl.getSeedList();
                 
                 // The returned Array is passed straight to the output list. Its elements are
                 // output as returned by the model.
-                DA.SetDataList(0, sarray);
+                DA.SetDataList(0, seeds);
                 }
             catch (Exception e)
                 {

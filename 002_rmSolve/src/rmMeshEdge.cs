@@ -53,10 +53,10 @@ namespace rmSolve
         protected override void SolveInstance(IGH_DataAccess DA)
             {
             //Mesh
-            List<Mesh> mindex = new List<Mesh>();
-            if (!(DA.GetDataList(0, mindex)))
+            List<Mesh> meshes = new List<Mesh>();
+            if (!(DA.GetDataList(0, meshes)))
                 return;
-            if (mindex.Count == 0) return;
+            if (meshes.Count == 0) return;
             //Min Angle
             double minA = Double.NaN;
             if (!(DA.GetData(1, ref minA)))
@@ -71,10 +71,10 @@ namespace rmSolve
 
             //Naked Edges
             List<Polyline> outpoly = new List<Polyline>();
-            for (int j = 0; j < mindex.Count; j++)
+            for (int j = 0; j < meshes.Count; j++)
                 {
                 // Null means the mesh has no naked edges, and that mesh is skipped.
-                Polyline[] plist = mindex[j].GetNakedEdges(); //I get naked edges as Polyline array
+                Polyline[] plist = meshes[j].GetNakedEdges(); //I get naked edges as Polyline array
                 if (plist != null)
                     {
                     for (int i = 0; i < plist.Length; i++)
