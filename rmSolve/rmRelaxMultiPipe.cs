@@ -450,10 +450,10 @@ namespace rmSolve
 
             // The step count is passed for both step arguments, with a fixed tolerance of 1e-3.
             myToolClass.setFFSteps(steps,steps,1e-3,kpress);
-            int success=myToolClass.formFind();
+            int ffResult=myToolClass.formFind();
             // The external model is written only when form finding returns 0. Other codes are
             // reported below and nothing is pushed.
-            if(success==0)
+            if(ffResult==0)
             {
                 // This outer transaction spans the writes for fixed points, meshes and curves.
                 // Each group also opens its own nested transaction.
@@ -636,7 +636,7 @@ namespace rmSolve
             else
             {
                 // Codes not listed here end without any message.
-                switch(success)
+                switch(ffResult)
                 {
                     case 1:
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error,"Model without nodes");
